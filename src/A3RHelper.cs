@@ -160,7 +160,7 @@ namespace Game
             } // end method GetSize
             /// <summary>
             /// Each width comes from a getter whose output length is fixed (4 bytes for the file
-            /// type, 4 for each integer), whatever bytes were just assigned.
+            /// type, 4 for each integer, 12 for the version), whatever bytes were just assigned.
             /// </summary>
             public static A3RHeader ReadBytes(
                  byte[] input)
@@ -174,6 +174,8 @@ namespace Game
                 currentPosition += returnValue.ParticlesCountBytes.Length;
                 returnValue.DataStartBytes = input.Skip(currentPosition).Take(returnValue.DataStartBytes.Length).ToArray();
                 currentPosition += returnValue.DataStartBytes.Length;
+                returnValue.VersionBytes = input.Skip(currentPosition).Take(returnValue.VersionBytes.Length).ToArray();
+                currentPosition += returnValue.VersionBytes.Length;
                 returnValue.ParticleRadiusBytes = input.Skip(currentPosition).Take(returnValue.ParticleRadiusBytes.Length).ToArray();
                 currentPosition += returnValue.ParticleRadiusBytes.Length;
                 return returnValue;
@@ -202,8 +204,8 @@ namespace Game
             #endregion
         } // end class A3RHeader
         /// <summary>
-        /// Only X, Y and Z are stored per particle, so every other particle field keeps its
-        /// constructor default.
+        /// Only X, Y and Z are stored per particle, and every particle takes the header's radius
+        /// as its a, so v and f keep their constructor defaults.
         /// </summary>
         public static particle[] LoadA3R(string filename)
         {
@@ -229,6 +231,7 @@ namespace Game
                         Particle.r.X = bw.ReadSingle();
                         Particle.r.Y = bw.ReadSingle();
                         Particle.r.Z = bw.ReadSingle();
+                        Particle.a = header.ParticleRadius;
                         particles.Add(Particle);
                     }
                     bw.Close();

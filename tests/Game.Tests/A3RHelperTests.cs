@@ -22,10 +22,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RoundTripKeepsCountAndEveryPosition()
+        public void RoundTripKeepsCountEveryPositionAndTheFirstRadius()
         {
             string file = Path.Combine(folder, "three.a3r");
             particle[] saved = { At(1.5f, -2f, 3.25f), At(-30f, 0f, 29.5f), At(0.125f, 7f, -8f) };
+            saved[0].a = 2.5;
 
             A3RHelper.SaveA3R(saved, file);
             particle[] loaded = A3RHelper.LoadA3R(file);
@@ -33,7 +34,10 @@ namespace Game.Tests
             Assert.Equal(40 + 12 * saved.Length, new FileInfo(file).Length);
             Assert.Equal(saved.Length, loaded.Length);
             for (int i = 0; i < saved.Length; i++)
+            {
                 Assert.Equal(saved[i].r, loaded[i].r);
+                Assert.Equal(2.5, loaded[i].a);
+            }
         }
 
         [Fact]
