@@ -156,10 +156,9 @@ namespace Game
                         -(float)gameTime.ElapsedGameTime.TotalMilliseconds * rotaterate));
             }
 
-            if (keyboardState.IsKeyDown(Keys.Up))
+            if (keyboardState.IsKeyDown(Keys.Up) && d.Length() > zoomrate)
             {
-                // Once the distance drops below zoomrate, this step carries the camera past the
-                // target.
+                // The camera stops within zoomrate of the target rather than stepping past it.
                 d -= d_hat * zoomrate;
             }
 

@@ -136,7 +136,7 @@ namespace Game
                 upper = Vector3.Transform(upper, Matrix.CreateFromAxisAngle(toward_unit, -(float)gameTime.ElapsedGameTime.TotalMilliseconds * rotaterate));
 
             // move the camera forward and backward
-            if (keystate.IsKeyDown(Keys.Up))
+            if (keystate.IsKeyDown(Keys.Up) && toward.Length() > zoomrate)
                 toward -= zoomrate * toward_unit;
             if (keystate.IsKeyDown(Keys.Down))
                 toward += zoomrate * toward_unit;
