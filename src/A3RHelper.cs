@@ -182,23 +182,23 @@ namespace Game
             } // end method ReadBytes
             public byte[] GetBytes()
             {
-                byte[] aBytes = FileTypeBytes;
-                byte[] bBytes = ParticlesCountBytes;
-                byte[] cBytes = DataStartBytes;
-                byte[] dBytes = VersionBytes;
-                byte[] eBytes = ParticleRadiusBytes;
+                byte[] fileTypeBytes = FileTypeBytes;
+                byte[] particlesCountBytes = ParticlesCountBytes;
+                byte[] dataStartBytes = DataStartBytes;
+                byte[] versionBytes = VersionBytes;
+                byte[] particleRadiusBytes = ParticleRadiusBytes;
                 byte[] bytes = new byte[40];
                 int currentPosition = 0;
-                aBytes.CopyTo(bytes, currentPosition);
-                currentPosition += aBytes.Length;
-                bBytes.CopyTo(bytes, currentPosition);
-                currentPosition += bBytes.Length;
-                cBytes.CopyTo(bytes, currentPosition);
-                currentPosition += cBytes.Length;
-                dBytes.CopyTo(bytes, currentPosition);
-                currentPosition += dBytes.Length;
-                eBytes.CopyTo(bytes, currentPosition);
-                currentPosition += eBytes.Length;
+                fileTypeBytes.CopyTo(bytes, currentPosition);
+                currentPosition += fileTypeBytes.Length;
+                particlesCountBytes.CopyTo(bytes, currentPosition);
+                currentPosition += particlesCountBytes.Length;
+                dataStartBytes.CopyTo(bytes, currentPosition);
+                currentPosition += dataStartBytes.Length;
+                versionBytes.CopyTo(bytes, currentPosition);
+                currentPosition += versionBytes.Length;
+                particleRadiusBytes.CopyTo(bytes, currentPosition);
+                currentPosition += particleRadiusBytes.Length;
                 return bytes;
             } // end method GetBytes
             #endregion
