@@ -258,9 +258,9 @@ namespace Game
                     {
                         particle Particle = particles[i];
                         // Only positions are written, so v, f and each particle's own a are lost.
-                        bw.Write((float)Particle.r.X);
-                        bw.Write((float)Particle.r.Y);
-                        bw.Write((float)Particle.r.Z);
+                        bw.Write(Particle.r.X);
+                        bw.Write(Particle.r.Y);
+                        bw.Write(Particle.r.Z);
                     }
                     bw.Close();
                     fs.Close();
