@@ -213,12 +213,12 @@ namespace Game
             List<particle> particles = new List<particle>();
             using (FileStream fs = File.OpenRead(filename))
             {
-                using (BinaryReader bw = new BinaryReader(fs))
+                using (BinaryReader br = new BinaryReader(fs))
                 {
                     // The buffer is the 40-byte header size. If the file is shorter, Read fills
                     // fewer bytes and the rest stay zero.
                     byte[] headerBytes = new byte[header.GetBytes().Length];
-                    bw.Read(headerBytes, 0, headerBytes.Length);
+                    br.Read(headerBytes, 0, headerBytes.Length);
                     header = A3RHeader.ReadBytes(headerBytes);
                     // The offset comes from the file rather than from the header size, so data is
                     // found even if a file's data start is not 40.
@@ -228,13 +228,13 @@ namespace Game
                     for (int i = 0; i < header.ParticlesCount; i++)
                     {
                         particle Particle = new particle();
-                        Particle.r.X = bw.ReadSingle();
-                        Particle.r.Y = bw.ReadSingle();
-                        Particle.r.Z = bw.ReadSingle();
+                        Particle.r.X = br.ReadSingle();
+                        Particle.r.Y = br.ReadSingle();
+                        Particle.r.Z = br.ReadSingle();
                         Particle.a = header.ParticleRadius;
                         particles.Add(Particle);
                     }
-                    bw.Close();
+                    br.Close();
                     fs.Close();
                 }
             }
