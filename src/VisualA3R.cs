@@ -73,7 +73,7 @@ namespace Game
         protected override void LoadContent()
         {
             // Create a new SpriteBatch, which can be used to draw textures.
-            spriteBatch = new SpriteBatch(base.GraphicsDevice);
+            spriteBatch = new SpriteBatch(GraphicsDevice);
             sphere = Content.Load<Model>("Models\\sphere");
             // The aspect ratio is read once at load time, about 1.78 for the 1600x900 back buffer.
             aspectRatio = graphics.GraphicsDevice.Viewport.AspectRatio;
@@ -155,7 +155,7 @@ namespace Game
         /// <param name="gameTime">Provides a snapshot of timing values.</param>
         protected override void Draw(GameTime gameTime)
         {
-            base.GraphicsDevice.Clear(Color.DarkSeaGreen);
+            GraphicsDevice.Clear(Color.DarkSeaGreen);
 
 
             for (int i = 0; i < n; i++)
